@@ -1,0 +1,13 @@
+using System;
+
+namespace WindowTopUI.Helpers
+{
+    [Flags]
+    public enum WindowStyles : uint
+    {
+        /// <summary>
+        /// This is a flags enum, so this bit is tested together with other style bits.
+        /// </summary>
+        WS_MAXIMIZE = 0x01000000,  // The window is initially maximized.
+    }
+}
