@@ -77,6 +77,9 @@ namespace WindowTop.UI
                 YSize = rect.Bottom - rect.Top + 1;
             }
 
+            // ToolbarArrowPosMode counts Center, Left, Right from 1, PlacementOption from 0.
+            placementOption = (PlacementOption)(Settings.ToolBar.ArrowPosMode - ToolbarArrowPosMode.Center);
+
             // Calculate XPos offset for various position modes
             switch (placementOption)
             {
@@ -217,7 +220,7 @@ namespace WindowTop.UI
                     WindowItem.Settings.ArrowXPos = WindowManager.MousePos.X - WindowItem.X - xyMouseClientPos.X;
                     break;
                 case PlacementOption.Right:
-                    WindowItem.Settings.ArrowXPos = (WindowItem.X + WindowItem.XSize) - WindowManager.MousePos.X + xyMouseClientPos.X;
+                    WindowItem.Settings.ArrowXPos = (WindowItem.X + WindowItem.XSize) - WindowManager.MousePos.X + xyMouseClientPos.X - XSize;
                     break;
             }
 

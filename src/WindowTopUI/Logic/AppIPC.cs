@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Windows;
 using WindowTopUI.Helpers;
+using PipeHelper = WindowTopUI.Helpers.PipeHelper;
 
 namespace WindowTopUI.Logic
 {
