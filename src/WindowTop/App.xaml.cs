@@ -74,9 +74,9 @@ namespace WindowTop
             watch_UpdateWindowList = Stopwatch.StartNew();
             watch_UpdateMonitorsList = Stopwatch.StartNew();
             watch_CheckCommanderProcess = Stopwatch.StartNew();
-            // A new Thread is a foreground thread by default, and this loop only ends through the
-            // return above.
-            onRunningThread = new Thread(OnRunning);
+            // A background thread, so the loop ends with the process on any shutdown, not only
+            // through the return in OnRunning.
+            onRunningThread = new Thread(OnRunning) { IsBackground = true };
             onRunningThread.Start();
         }
 
