@@ -185,9 +185,8 @@ namespace WindowTop.UI
                     log.Error("Failed to update xSize of the toolbar");
                     return;
                 }
-                // Width comes from the window rectangle plus one. For example, Left 100 and Right
-                // 300 give 201.
-                xSize = toolbarSize.Right - toolbarSize.Left + 1;
+                // The right edge is exclusive: Left 100 and Right 300 give a width of 200.
+                xSize = toolbarSize.Right - toolbarSize.Left;
             }
 
             // Don't show and even don't update in shrink mode
