@@ -73,8 +73,8 @@ namespace WindowTop.UI
             // kept.
             if (Win32Wrapper.DwmGetWindowRect(Hwnd, ref rect))
             {
-                XSize = rect.Right - rect.Left + 1;
-                YSize = rect.Bottom - rect.Top + 1;
+                XSize = rect.Right - rect.Left;
+                YSize = rect.Bottom - rect.Top;
             }
 
             // ToolbarArrowPosMode counts Center, Left, Right from 1, PlacementOption from 0.
