@@ -155,7 +155,7 @@ namespace WindowTop.UI
             UpdateUiFromCurrentWindow();
         }
 
-        public void MoveToToop()
+        public void MoveToTop()
         {
             // Workaround to always have the toolbar under the cursor
             Win32Native.SetWindowPos(
@@ -230,7 +230,7 @@ namespace WindowTop.UI
             this.Show();
             // Asserts topmost again without moving, resizing or activating the toolbar, so focus
             // stays on the target window.
-            MoveToToop();
+            MoveToTop();
 
             // Init vars for AutoHide
             autoHideTimer.Enabled = true;

@@ -148,7 +148,7 @@ namespace WindowTopUI.Logic
                                 // Re-raises the toolbar menu after a top-most change so the newly
                                 // top-most window does not hide it.
                                 if (WindowManager.ToolBarMenu != null && WindowManager.ToolBarMenu.IsShown)
-                                    WindowManager.ToolBarMenu.MoveToToop();
+                                    WindowManager.ToolBarMenu.MoveToTop();
                                 break;
                             case CommanderAction.SetDark:
                                 wi.OnSetDark(enabled);
