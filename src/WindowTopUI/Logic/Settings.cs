@@ -163,10 +163,10 @@ namespace WindowTopUI.Logic
         public class BlacklistSettings
         {
             /// <summary>
-            /// The same set serves as blacklist or whitelist depending on BlackLisMode.
+            /// The same set serves as blacklist or whitelist depending on BlackListMode.
             /// </summary>
             static HashSet<string> blackWhiteList = new HashSet<string>();
-            public static WindowBlacklistMode BlackLisMode { get; private set; } = WindowBlacklistMode.BlackList;
+            public static WindowBlacklistMode BlackListMode { get; private set; } = WindowBlacklistMode.BlackList;
             public static bool IsListed(String processName)
             {
                 return blackWhiteList.Contains(processName);
@@ -177,7 +177,7 @@ namespace WindowTopUI.Logic
                 bool listContains = blackWhiteList.Contains(processName);
                 // In blacklist mode listed processes are ignored; in whitelist mode every process
                 // not listed is ignored.
-                if (BlackLisMode == WindowBlacklistMode.BlackList)
+                if (BlackListMode == WindowBlacklistMode.BlackList)
                     return listContains;
                 return !listContains;
             }
@@ -197,15 +197,15 @@ namespace WindowTopUI.Logic
 
                 // A missing or 1 flag means blacklist; any other number means whitelist.
                 if (Utils.GetAsInt(SettingData["Other"]["BlackListFlag"], 1) == 1)
-                    BlackLisMode = WindowBlacklistMode.BlackList;
+                    BlackListMode = WindowBlacklistMode.BlackList;
                 else
-                    BlackLisMode = WindowBlacklistMode.WhiteList;
+                    BlackListMode = WindowBlacklistMode.WhiteList;
             }
 
             public static void UnloadSettings()
             {
                 BlacklistSettings.blackWhiteList.Clear();
-                BlackLisMode = WindowBlacklistMode.BlackList;
+                BlackListMode = WindowBlacklistMode.BlackList;
             }
         }
     }
