@@ -98,7 +98,7 @@ namespace WindowTopUI.Logic
             uint style = Win32Wrapper.GetWindowStyle(this.Hwnd);
             // A maximized window can report a rectangle that overruns its monitor, so it is
             // replaced by the monitor that holds its centre.
-            if ((style & 0x01000000u) != 0) // WS_MAXIMIZE
+            if ((style & (uint)WindowStyles.WS_MAXIMIZE) != 0)
             {
                 //Fix window pos and size to fit monitor if window is maximized, because getwindowpos return negitive pos for more than 1 monitor, and bigger size based on the value
                 //Get window middle x and y
