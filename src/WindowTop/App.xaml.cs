@@ -48,7 +48,7 @@ namespace WindowTop
                 // A zero handle, for example when the controller process cannot be opened, makes
                 // the check below shut the app down. Limited query access is all that
                 // GetExitCodeProcess needs.
-                serverProcessHandle = new IntPtr(unchecked((int)WindowTopUI.Helpers.Win32Native.OpenProcess(PROCESS_QUERY_LIMITED_INFORMATION, false, remoteProcessID)));
+                serverProcessHandle = WindowTopUI.Helpers.Win32Native.OpenProcess(PROCESS_QUERY_LIMITED_INFORMATION, false, remoteProcessID);
 
                 SetLanguage(reqLangCode);
 
