@@ -270,7 +270,7 @@ namespace WindowTop.UI
         #region Context menu events
         private void SaveWindowConfiguration_Click(object sender, RoutedEventArgs e)
         {
-            log.Debug($"Save window configuration event");
+            log.Debug("Save window configuration event");
             WindowItem.RequestSaveWindowConfig();
         }
         #endregion
